@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using GameData;
+using static GameData;
 using P2PBattle.Public;
 
 /// <summary>
@@ -26,6 +26,7 @@ public class Battle : MonoBehaviour
     public enum BattleType
     {
         PVP,
+        P2P = PVP,
         PVE
     }
 

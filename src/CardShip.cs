@@ -51,7 +51,7 @@ public class CardShip : MonoBehaviour,IPointerClickHandler, IBeginDragHandler,  
 		{
 			mShip.MapPos = MapCreater.mCreater.World2Grid (eventData.pointerCurrentRaycast.worldPosition);
 			Debug.Log("Drag Ship pos : " + mShip.MapPos);
-			MapCreater.mCreater.ShowMaskArea (true, mShip.getShipPos ());
+			MapCreater.mCreater.ShowMaskArea (mShip.getShipPos (), true);
 		}
 
 	}

@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine.SceneManagement;
 using WarGame;
 using GoogleMobileAds.Api;
+using UniSDK;
 
 public class ClientApp : MonoBehaviour
 {

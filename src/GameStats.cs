@@ -76,6 +76,13 @@ public class GameStats : MonoBehaviour
         InitAchievement("ACHIEVEMENT_ID_21");
         InitAchievement("ACHIEVEMENT_ID_22");
         InitAchievement("ACHIEVEMENT_ID_23");
+        InitAchievement("ACHIEVEMENT_ID_SELF_COMBO_3");
+        InitAchievement("ACHIEVEMENT_ID_SELF_COMBO_5");
+        InitAchievement("ACHIEVEMENT_ID_SELF_COMBO_10");
+        InitAchievement("ACHIEVEMENT_ID_ENEMY_COMBO_3");
+        InitAchievement("ACHIEVEMENT_ID_ENEMY_COMBO_5");
+        InitAchievement("ACHIEVEMENT_ID_ENEMY_COMBO_10");
+        InitAchievement("ACHIEVEMENT_ID_PLACEHOLDER");
 
         // The local PlayerPrefs copy is loaded first so stats are usable before the cloud download
         // finishes; an empty string means a first run and all stats stay 0.
@@ -212,10 +219,9 @@ public class GameStats : MonoBehaviour
     }
 
     /// <summary>
-    /// Throws KeyNotFoundException for a key not registered in Awake. Once an unlock reports
-    /// finished, later calls are ignored.
+    /// Each key is registered in Awake. Once an unlock reports finished, later calls are ignored.
     /// </summary>
-    public void AchievementUpdate(string _key, int _num)
+    public void AchievementUpdate(string _key, int _num = 1)
     {
         if (Dic_Achievement[_key].m_finish)
             return;
@@ -249,6 +255,13 @@ public class GameStats : MonoBehaviour
             case "ACHIEVEMENT_ID_21":
             case "ACHIEVEMENT_ID_22":
             case "ACHIEVEMENT_ID_23":
+            case "ACHIEVEMENT_ID_SELF_COMBO_3":
+            case "ACHIEVEMENT_ID_SELF_COMBO_5":
+            case "ACHIEVEMENT_ID_SELF_COMBO_10":
+            case "ACHIEVEMENT_ID_ENEMY_COMBO_3":
+            case "ACHIEVEMENT_ID_ENEMY_COMBO_5":
+            case "ACHIEVEMENT_ID_ENEMY_COMBO_10":
+            case "ACHIEVEMENT_ID_PLACEHOLDER":
                 GameSDK.Utility().AchievementUnLock(_key, (bool isfinish) => { Dic_Achievement[_key].m_finish = isfinish; });
                 break;
         }

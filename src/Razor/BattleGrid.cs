@@ -6,14 +6,14 @@ namespace Razor
     public class BattleGrid : MonoBehaviour, IPointerDownHandler
     {
         [System.Serializable]
-        protected struct GridDesc
+        public struct GridDesc
         {
             public Transform m_Origin;
             public Transform m_Axis_X;
             public Transform m_Axis_Y;
         }
         [SerializeField]
-        protected GridDesc m_Desc;
+        public GridDesc m_Desc;
 
         [SerializeField]
         protected Vector2 m_GridsCount = new Vector2(10, 10);

@@ -1,0 +1,4 @@
+public interface ICreatItem
+{
+    void RemoveItem(CardItem item);
+}

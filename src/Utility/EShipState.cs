@@ -1,0 +1,8 @@
+namespace Utility
+{
+    public enum EShipState
+    {
+        E_BeHit,
+        E_Destory,
+    }
+}
