@@ -232,6 +232,7 @@ public class Battle : MonoBehaviour
         if (m_GameOver) return;
         m_GameOver = true;
         GameStatis.GameOver(SelfWin);
+        if (SelfWin) BattleAudioEffects.Instance.VectorySound();
         if (GameOverCallBack != null) GameOverCallBack(GameStatis, isSurrender);
         Debug.Log("游戏结束 你" + (SelfWin ? "胜利" : "失败") + "了!");
     }
@@ -554,6 +555,7 @@ public class Battle : MonoBehaviour
         // or fall back to the bundled map.
         PlayerGameData = null;
         EnemyGameData = null;
+        SomeLoadStatus[0] = SomeLoadStatus[1] = -1;
     }
 
     #endregion

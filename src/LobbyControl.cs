@@ -143,7 +143,7 @@ public class LobbyControl : MonoBehaviour
             case EnumClass.CloseUIEvent.ClossAll:
                 foreach (WindowBase win in new List<WindowBase>(Dic_Window.Values))
                 {
-                    if (win != null)
+                    if (win != null && win.IsOpen)
                         win.CloseWindow();
                 }
                 List_Open.Clear();

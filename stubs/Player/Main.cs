@@ -146,7 +146,8 @@ public class Player
                 else ok = false;
             }
             if (!ok) continue;
-            m.Invoke(target, values);
+            object result = m.Invoke(target, values);
+            if (m.ReturnType != typeof(void)) Echo("= " + result);
             return;
         }
         Echo(named ? "? " + a[1] + "." + a[2] + " takes other arguments than: " + string.Join(" ", args) : "? no public method " + a[1] + "." + a[2]);

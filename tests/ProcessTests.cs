@@ -1,0 +1,128 @@
+using System.Collections.Generic;
+using System.Linq;
+using P2PBattle.Public;
+using Xunit;
+
+public class ProcessTests
+{
+    // Heads of the ten ships (1001 to 1010, heading Left, so each lies from its head toward +x) and every ship cell.
+    static readonly int[,] Heads = { { 0, 0 }, { 7, 0 }, { 0, 2 }, { 5, 2 }, { 8, 2 }, { 0, 4 }, { 4, 4 }, { 6, 4 }, { 8, 4 }, { 0, 6 } };
+    static readonly int[] Lengths = { 4, 3, 3, 2, 2, 2, 1, 1, 1, 1 };
+
+    static IEnumerable<GameVector2> ShipCells()
+    {
+        for (int i = 0; i < 10; i++)
+            for (int n = 0; n < Lengths[i]; n++)
+                yield return new GameVector2(Heads[i, 0] + n, Heads[i, 1]);
+    }
+
+    static void PlaceFleet(GameProcess game)
+    {
+        game.Send("press LobbyControl ButtonEvent_BattleOnline", "wait 1");
+        for (int i = 0; i < 10; i++)
+            game.Send("drag Ship_" + (1001 + i) + " " + (10 * Heads[i, 0] + 5) + " " + (10 * Heads[i, 1] + 5), "wait 0.5");
+        game.Expect("Ship_1010 placed at (0, 6)");
+    }
+
+    /// <summary>Both games place their fleets and match; returns them as (first to shoot, other).</summary>
+    static GameProcess[] Match(GameProcess a, GameProcess b)
+    {
+        PlaceFleet(a);
+        PlaceFleet(b);
+        a.Send("press FormationWin ButtonEvent_MatchMaking");
+        b.Send("press FormationWin ButtonEvent_MatchMaking");
+        a.Expect("Matched with Bob");
+        b.Expect("Matched with Alice");
+        bool aFirst = a.Expect(" TURN", 60).EndsWith("YOUR TURN");
+        b.Expect(" TURN", 60);
+        return aFirst ? new[] { a, b } : new[] { b, a };
+    }
+
+    [Fact]
+    public void OnlineBattle_TwoGamesPlayShotsItemsAndSurrenderToTheirEnd()
+    {
+        int port = GameProcess.FreePort();
+        using (var alice = new GameProcess("Alice", GameProcess.NewSaveFolder(), port))
+        using (var bob = new GameProcess("Bob", GameProcess.NewSaveFolder(), port))
+        {
+            alice.Expect("Lobby ready");
+            bob.Expect("Lobby ready");
+            GameProcess[] sides = Match(alice, bob);
+            GameProcess first = sides[0], other = sides[1];
+
+            // Fighters over column 0 strike (0, 2), (0, 1) and (0, 0) on both games.
+            first.Send("wait 1", "drag BattleItem_2001 205 25");
+            first.Expect("Item 2001 strikes 3 cells");
+            other.Expect("Player board (0, 0): hit");
+            first.Expect("Change :False");
+            foreach (GameVector2 cell in ShipCells().Where(c => c.X != 0 || c.Y > 2))
+            {
+                first.Send("click EnemyBoard " + (205 + 10 * cell.X) + " " + (5 + 10 * cell.Y));
+                first.Expect("Enemy board " + cell + ": ");
+                other.Expect("Player board " + cell + ": ");
+            }
+            string won = first.Expect("[Label_Name1]");
+            Assert.Contains("[Label_Result] VICTORY", won + first.Expect("[Label_Award1]"));
+            Assert.Contains("LEADERBOARD_ID_PVP = 10", first.Expect("LEADERBOARD_ID_PVP"));
+            Assert.Contains("[Label_Result] DEFEAT", other.Expect("[Label_Award1]"));
+
+            // A second match in the same games: one shot, then a surrender.
+            first.Send("press BattleResultWin CloseWindow", "wait 2");
+            other.Send("press BattleResultWin CloseWindow", "wait 2");
+            sides = Match(alice, bob);
+            sides[0].Send("wait 1", "click EnemyBoard 205 5");
+            sides[1].Expect("Player board (0, 0): hit");
+            sides[1].Send("press BattleWin ButtonEvent_Surrender", "wait 1", "press AlertWin ButtonEvent_Yes");
+            sides[1].Expect("[Label_Result] DEFEAT");
+            sides[0].Expect("recive Surrender");
+            sides[0].Expect("[Label_Result] VICTORY");
+        }
+    }
+
+    [Fact]
+    public void OnlineBattle_AnIdleTurnPassesAndAQuitLeavesTheOtherAgainstTheAI()
+    {
+        int port = GameProcess.FreePort();
+        using (var alice = new GameProcess("Alice", GameProcess.NewSaveFolder(), port))
+        using (var bob = new GameProcess("Bob", GameProcess.NewSaveFolder(), port))
+        {
+            alice.Expect("Lobby ready");
+            bob.Expect("Lobby ready");
+            GameProcess[] sides = Match(alice, bob);
+            sides[0].Expect("Round Time Out:   self");
+            sides[1].Expect("[Label_State] YOUR TURN");
+            sides[1].Send("quit");
+            sides[0].Expect("remote lost connect");
+            sides[0].Expect("AI fires at");
+        }
+    }
+
+    [Fact]
+    public void Volume_HoldsAfterARestart()
+    {
+        string save = GameProcess.NewSaveFolder();
+        using (var game = new GameProcess("Alice", save, GameProcess.FreePort()))
+        {
+            game.Expect("Lobby ready");
+            game.Send("press AudioManagement SetVolum BGMVolum 0.5", "quit");
+        }
+        using (var game = new GameProcess("Alice", save, GameProcess.FreePort()))
+        {
+            game.Expect("Lobby ready");
+            game.Send("press AudioManagement GetVolum BGMVolum");
+            Assert.Contains("= 0.5", game.Expect("= "));
+        }
+    }
+
+    [Fact]
+    public void PBuffer_AMessageReadsBackEqual()
+    {
+        var sent = new C2C_RoundMotion { Item = 2003 };
+        sent.AttackPos.Add(new vector2 { _X = 4, _Y = 9 });
+        byte[] bytes = PBuffer.Serialize((int)P2PBattleDefine.C2C.Protocol.Protocol_RoundMotion, sent);
+        Assert.Equal(new byte[] { 4, 0, 0, 0 }, bytes.Take(4));
+        C2C_RoundMotion read = PBuffer.DeSerialize<C2C_RoundMotion>(bytes);
+        Assert.Equal(2003, read.Item);
+        Assert.Equal(9, read.AttackPos.Single()._Y);
+    }
+}
