@@ -131,7 +131,11 @@ public class PlayTests
         Run("click EnemyBoard " + At(Enemy, ship));
         Assert.Equal(1, Battle.Instance.motions);
 
-        string output = Shoot(EnemyCells(false)[0]);
+        // Once the shot is fired the turn is spent: an item is refused until the next one.
+        WaitFor(() => Battle.Instance.IsSelfRound && Battle.Instance.motions > 0, 120);
+        string output = Run("click EnemyBoard " + At(Enemy, EnemyCells(false)[0]), "drag BattleItem_2001 " + At(Enemy, EnemyCells(false)[0]));
+        Assert.Contains("BattleItem_2001: not your turn", output);
+        output = Run("wait 4");
         Assert.Contains(": miss", output);
         Assert.Contains("AI fires at", output);
         Assert.False(Battle.Instance.IsSelfRound);
@@ -155,11 +159,22 @@ public class PlayTests
     [Fact]
     public void T09_Battle_AnItemStrikesItsAreaAndLowersThePower()
     {
+        // Fighters strike 1 x 3 cells back from the cell: (x, 9), (x, 8) and (x, 7) of a column not shot there yet.
         BattleWin win = Object.FindObjectOfType<BattleWin>();
-        Assert.Contains("[Label_Power] 80/100", Run("drag BattleItem_2001 " + At(Enemy, new GameVector2(9, 9)), "wait 3"));
-        Assert.Equal(80, win.BattlePower);
         GameMap map = Battle.Instance.e_GameMap;
-        Assert.True(map.IsShot(new GameVector2(9, 9)) && map.IsShot(new GameVector2(9, 7)) && !map.IsShot(new GameVector2(9, 6)));
+        int x = Enumerable.Range(0, 10).First(i => Enumerable.Range(7, 3).All(y => !map.IsShot(new GameVector2(i, y))));
+        bool below = map.IsShot(new GameVector2(x, 6));
+        Assert.Contains("[Label_Power] 80/100", Run("drag BattleItem_2001 " + At(Enemy, new GameVector2(x, 9)), "wait 3"));
+        Assert.Equal(80, win.BattlePower);
+        Assert.True(Enumerable.Range(7, 3).All(y => map.IsShot(new GameVector2(x, y))));
+        Assert.Equal(below, map.IsShot(new GameVector2(x, 6)));
+
+        // The big bomb takes the last 80 of the power; then even the fighters are refused.
+        WaitFor(() => Battle.Instance.IsSelfRound && Battle.Instance.motions > 0, 120);
+        Assert.Contains("strikes", Run("drag BattleItem_2004 " + At(Enemy, new GameVector2(4, 9)), "wait 3"));
+        Assert.Equal(0, win.BattlePower);
+        WaitFor(() => Battle.Instance.IsSelfRound && Battle.Instance.motions > 0, 120);
+        Assert.Contains("BattleItem_2001: not enough power", Run("drag BattleItem_2001 " + At(Enemy, new GameVector2(0, 0))));
     }
 
     [Fact]
@@ -173,7 +188,7 @@ public class PlayTests
         Assert.Contains("[Label_Result] VICTORY", output);
         Assert.Contains("[Label_Award0] ＄", output);
         Assert.Contains("[Label_Hit0]", output);
-        Assert.Contains("[Label_Energy0] 20", output);
+        Assert.Contains("[Label_Energy0] 100", output);
         Assert.True(GameStats.Instance.Money > money);
     }
 
@@ -186,9 +201,22 @@ public class PlayTests
     }
 
     [Fact]
-    public void T12_Battle_SurrenderThroughTheAlertEndsItAsALoss()
+    public void T12_Battle_TheAIAimsBesideAHitOnAShipAfloat()
     {
         Run("press LobbyControl ButtonEvent_BattleAI", "wait 1", "press FormationWin ButtonEvent_Auto", "wait 1", "press FormationWin ButtonEvent_Start", "wait 8");
+        WarShip ship = Battle.Instance.m_GameMap.m_Ships.First(s => s.m_Length == 4);
+        GameVector2 hit = ship.AllLocation[1].pos;
+        Battle.Instance.m_GameMap.DamageBlock(hit);
+
+        string output = Shoot(EnemyCells(false)[0]);
+        string aim = output.Split('\n').First(l => l.StartsWith("AI fires at"));
+        Assert.Contains(aim.Substring("AI fires at ".Length), string.Join(" ", Enumerable.Range(0, 4).Select(d => GameVector2.GetBodyPos(hit, 1, (Direction)d).ToString())));
+    }
+
+    [Fact]
+    public void T13_Battle_SurrenderThroughTheAlertEndsItAsALoss()
+    {
+        WaitFor(() => Battle.Instance.IsSelfRound, 120);
         Assert.Contains("[AlertInfo] Surrender this battle?", Run("press BattleWin ButtonEvent_Surrender", "wait 1"));
         string output = Run("press AlertWin ButtonEvent_Yes", "wait 2");
         Assert.Contains("[Label_Result] DEFEAT", output);

@@ -21,6 +21,7 @@ public class ProcessTests
         game.Send("press LobbyControl ButtonEvent_BattleOnline", "wait 1");
         for (int i = 0; i < 10; i++)
             game.Send("drag Ship_" + (1001 + i) + " " + (10 * Heads[i, 0] + 5) + " " + (10 * Heads[i, 1] + 5), "wait 0.5");
+        game.Send("drag AirDefenceShop 85 50");
         game.Expect("Ship_1010 placed at (0, 6)");
     }
 
@@ -38,8 +39,8 @@ public class ProcessTests
         return aFirst ? new[] { a, b } : new[] { b, a };
     }
 
-    [Fact]
-    public void OnlineBattle_TwoGamesPlayShotsItemsAndSurrenderToTheirEnd()
+    /// <summary>Two games on one match port, Alice and Bob, each with its own save folder.</summary>
+    static void Online(System.Action<GameProcess, GameProcess> play)
     {
         int port = GameProcess.FreePort();
         using (var alice = new GameProcess("Alice", GameProcess.NewSaveFolder(), port))
@@ -47,15 +48,30 @@ public class ProcessTests
         {
             alice.Expect("Lobby ready");
             bob.Expect("Lobby ready");
+            play(alice, bob);
+        }
+    }
+
+    [Fact]
+    public void OnlineBattle_TwoGamesPlayShotsItemsAndSurrenderToTheirEnd()
+    {
+        Online((alice, bob) =>
+        {
             GameProcess[] sides = Match(alice, bob);
             GameProcess first = sides[0], other = sides[1];
 
-            // Fighters over column 0 strike (0, 2), (0, 1) and (0, 0) on both games.
+            // Fighters over column 0 strike (0, 2), (0, 1) and (0, 0) on both games; of the bombers over
+            // columns 7 to 9, the planes over the anti-air piece's columns 8 and 9 are shot down.
             first.Send("wait 1", "drag BattleItem_2001 205 25");
             first.Expect("Item 2001 strikes 3 cells");
             other.Expect("Player board (0, 0): hit");
             first.Expect("Change :False");
-            foreach (GameVector2 cell in ShipCells().Where(c => c.X != 0 || c.Y > 2))
+            first.Send("drag BattleItem_2003 295 25");
+            first.Expect("Anti-air shot down 6 planes");
+            first.Expect("Item 2003 strikes 3 cells");
+            other.Expect("Player board (7, 0): hit");
+            first.Expect("Change :False");
+            foreach (GameVector2 cell in ShipCells().Where(c => (c.X != 0 || c.Y > 2) && c != new GameVector2(7, 0)))
             {
                 first.Send("click EnemyBoard " + (205 + 10 * cell.X) + " " + (5 + 10 * cell.Y));
                 first.Expect("Enemy board " + cell + ": ");
@@ -76,25 +92,21 @@ public class ProcessTests
             sides[1].Expect("[Label_Result] DEFEAT");
             sides[0].Expect("recive Surrender");
             sides[0].Expect("[Label_Result] VICTORY");
-        }
+        });
     }
 
     [Fact]
     public void OnlineBattle_AnIdleTurnPassesAndAQuitLeavesTheOtherAgainstTheAI()
     {
-        int port = GameProcess.FreePort();
-        using (var alice = new GameProcess("Alice", GameProcess.NewSaveFolder(), port))
-        using (var bob = new GameProcess("Bob", GameProcess.NewSaveFolder(), port))
+        Online((alice, bob) =>
         {
-            alice.Expect("Lobby ready");
-            bob.Expect("Lobby ready");
             GameProcess[] sides = Match(alice, bob);
             sides[0].Expect("Round Time Out:   self");
             sides[1].Expect("[Label_State] YOUR TURN");
             sides[1].Send("quit");
             sides[0].Expect("remote lost connect");
             sides[0].Expect("AI fires at");
-        }
+        });
     }
 
     [Fact]

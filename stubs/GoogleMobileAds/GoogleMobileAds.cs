@@ -15,7 +15,6 @@ namespace GoogleMobileAds.Api
     {
         public static readonly AdSize Banner = new AdSize("Banner");
         public static readonly AdSize IABBanner = new AdSize("IABBanner");
-        public static readonly AdSize SmartBanner = new AdSize("SmartBanner");
 
         private readonly string m_Name;
 
@@ -30,7 +29,7 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public enum AdPosition { Top, Bottom, TopLeft, TopRight, BottomLeft, BottomRight, Center }
+    public enum AdPosition { Bottom, TopRight }
 
     public class AdRequest
     {
@@ -55,16 +54,6 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest r)
         {
             Debug.Log("Ads: load " + m_Desc);
-        }
-
-        public void Show()
-        {
-            Debug.Log("Ads: show " + m_Desc);
-        }
-
-        public void Hide()
-        {
-            Debug.Log("Ads: hide " + m_Desc);
         }
 
         public void Destroy()
@@ -109,8 +98,6 @@ namespace GoogleMobileAds.Api
 
     public class RewardBasedVideoAd
     {
-        private bool m_Loaded;
-
         private RewardBasedVideoAd()
         {
         }
@@ -119,19 +106,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest r, string adUnitId)
         {
-            m_Loaded = true;
             Debug.Log("Ads: load reward video " + adUnitId);
-        }
-
-        public bool IsLoaded()
-        {
-            return m_Loaded;
-        }
-
-        public void Show()
-        {
-            m_Loaded = false;
-            Debug.Log("Ads: show reward video");
         }
     }
 }

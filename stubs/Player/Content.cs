@@ -260,7 +260,6 @@ public static class Content
         return effect;
     }
 
-    /// <summary>A blank model: a renderer with a placeholder material.</summary>
     static GameObject Model(string name)
     {
         GameObject model = New(name);

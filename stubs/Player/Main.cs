@@ -33,7 +33,7 @@ public class Player
         int holdUntil = 0;
         while (true)
         {
-            while (Time.frameCount >= holdUntil && !Engine.QuitRequested && lines.TryDequeue(out var line))
+            while (Time.frameCount >= holdUntil && lines.TryDequeue(out var line))
             {
                 var a = Split(line);
                 if (a.Count == 0) continue;
@@ -42,7 +42,7 @@ public class Player
                 if (a[0] == "wait") holdUntil = Time.frameCount + Frames(a);
                 else Execute(line);
             }
-            if (Engine.QuitRequested || (s_Eof && lines.IsEmpty && Time.frameCount >= holdUntil)) Exit();
+            if (s_Eof && lines.IsEmpty && Time.frameCount >= holdUntil) Exit();
             try { Engine.Frame(); }
             catch (Exception e) { Debug.LogException(e); }
             frames++;
@@ -51,7 +51,6 @@ public class Player
         }
     }
 
-    /// <summary>Reads the settings, installs the content and loads the first scene.</summary>
     public static void Boot()
     {
         if (!float.TryParse(Environment.GetEnvironmentVariable("GAME_SPEED"), NumberStyles.Float, CultureInfo.InvariantCulture, out s_Speed) || s_Speed <= 0)
@@ -171,7 +170,7 @@ public class Player
         }
     }
 
-    /// <summary>click: pointer down, up and click; drag: begin drag, drag and end drag; each to the nearest handler up the hierarchy.</summary>
+    /// <summary>click: pointer down and click; drag: begin drag, drag and end drag; each to the nearest handler up the hierarchy.</summary>
     static void Pointer(List<string> a, bool drag)
     {
         if (a.Count < 2 || (drag ? a.Count < 4 : a.Count == 3)) { Echo(drag ? "? usage: drag <object> <x> <z>" : "? usage: click <object> [x z]"); return; }
@@ -192,13 +191,12 @@ public class Player
         }
         var e = new PointerEventData
         {
-            position = new Vector2(at.x, at.z),
-            pointerCurrentRaycast = new RaycastResult { gameObject = go, worldPosition = at },
-            pointerPressRaycast = new RaycastResult { gameObject = go, worldPosition = drag ? from : at },
+            pointerCurrentRaycast = new RaycastResult { worldPosition = at },
+            pointerPressRaycast = new RaycastResult { worldPosition = drag ? from : at },
         };
         bool hit = drag
             ? Send<IBeginDragHandler>(go, h => h.OnBeginDrag(e)) | Send<IDragHandler>(go, h => h.OnDrag(e)) | Send<IEndDragHandler>(go, h => h.OnEndDrag(e))
-            : Send<IPointerDownHandler>(go, h => h.OnPointerDown(e)) | Send<IPointerUpHandler>(go, h => h.OnPointerUp(e)) | Send<IPointerClickHandler>(go, h => h.OnPointerClick(e));
+            : Send<IPointerDownHandler>(go, h => h.OnPointerDown(e)) | Send<IPointerClickHandler>(go, h => h.OnPointerClick(e));
         if (!hit) Echo("? " + a[1] + " has no " + (drag ? "drag" : "pointer") + " handler");
     }
 
@@ -206,7 +204,7 @@ public class Player
     {
         for (var t = go.transform; t != null; t = t.parent)
         {
-            var handlers = Array.FindAll(t.gameObject.GetComponents<Component>(), c => c is T && (!(c is Behaviour b) || b.isActiveAndEnabled));
+            var handlers = Array.FindAll(t.gameObject.GetComponents<Component>(), c => c is T);
             if (handlers.Length == 0) continue;
             foreach (var h in handlers)
             {

@@ -15,7 +15,7 @@ namespace UniSDK
 {
     public class AGameMatchMaking
     {
-        public enum MatchType { EMatchTypePublic, EMatchTypePrivate }
+        public enum MatchType { EMatchTypePublic }
 
         private AMatch m_Match;
 

@@ -119,10 +119,7 @@ public class TextAsset : Object
 {
     [SerializeField] string m_Text;
 
-    public TextAsset() : this("") { }
     public TextAsset(string text) { m_Text = text; }
-    public string text => m_Text;
-    public byte[] bytes => Encoding.UTF8.GetBytes(m_Text);
     public override string ToString() => m_Text;
 }
 
@@ -146,15 +143,6 @@ public static class Resources
             return text;
         }
         return null;
-    }
-
-    public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-
-    public static Object Load(string path, Type systemTypeInstance)
-    {
-        var o = Load(path);
-        if (o is GameObject go && typeof(Component).IsAssignableFrom(systemTypeInstance)) return go.GetComponent(systemTypeInstance);
-        return systemTypeInstance.IsInstanceOfType(o) ? o : null;
     }
 
     public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation(null);
@@ -307,14 +295,11 @@ public static class PlayerPrefs
         Save();
     }
 
-    public static void SetInt(string key, int value) => Set(key, "int", value);
     public static void SetFloat(string key, float value) => Set(key, "float", value);
     public static void SetString(string key, string value) => Set(key, "string", value ?? "");
-    public static int GetInt(string key, int defaultValue = 0) => Get(key, "int")?.GetValue<int>() ?? defaultValue;
     public static float GetFloat(string key, float defaultValue = 0f) => Get(key, "float")?.GetValue<float>() ?? defaultValue;
     public static string GetString(string key, string defaultValue = "") => Get(key, "string")?.GetValue<string>() ?? defaultValue;
     public static bool HasKey(string key) => Data.ContainsKey(key);
-    public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
 
     public static void Save()
     {
@@ -324,9 +309,8 @@ public static class PlayerPrefs
     }
 }
 
-public class WWW : IDisposable
+public class WWW
 {
-    public readonly string url;
     public byte[] bytes { get; private set; }
     public string error { get; private set; }
     public bool isDone => true;
@@ -334,12 +318,9 @@ public class WWW : IDisposable
 
     public WWW(string url)
     {
-        this.url = url;
         if (!url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) { error = "Unsupported URL"; return; }
         string path = Uri.UnescapeDataString(url.Substring(7));
         try { bytes = File.ReadAllBytes(path); }
         catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) { error = "Couldn't open file " + path; }
     }
-
-    public void Dispose() { }
 }

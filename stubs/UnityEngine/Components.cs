@@ -7,15 +7,15 @@ namespace UnityEngine;
 
 [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
+public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height) { } }
 public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-[AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string menuName, fileName; public int order; }
+[AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string menuName; }
 
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 public sealed class RequireComponent : Attribute
 {
-    public Type m_Type0, m_Type1, m_Type2;
-    public RequireComponent(Type type0, Type type1 = null, Type type2 = null) { m_Type0 = type0; m_Type1 = type1; m_Type2 = type2; }
+    public Type m_Type0;
+    public RequireComponent(Type type0) { m_Type0 = type0; }
 }
 
 public class ScriptableObject : Object
@@ -26,8 +26,6 @@ public class ScriptableObject : Object
     {
         var o = (ScriptableObject)Activator.CreateInstance(type, true);
         Ser.FillNulls(o, 0);
-        Engine.Send(o, "Awake");
-        Engine.Send(o, "OnEnable");
         return o;
     }
 }
@@ -40,13 +38,9 @@ public class Material : Object
 
     public Material() { }
     public Material(Material source) { m_Name = source.m_Name; foreach (var p in source.m_Props) m_Props[p.Key] = p.Value; }
-    public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+    public Color color { set { SetColor("_Color", value); } }
     public void SetColor(string name, Color value) => m_Props[name] = value;
     public void SetVector(string name, Vector4 value) => m_Props[name] = value;
-    public void SetFloat(string name, float value) => m_Props[name] = value;
-    public Color GetColor(string name) => m_Props.TryGetValue(name, out var v) && v is Color c ? c : default(Color);
-    public Vector4 GetVector(string name) => m_Props.TryGetValue(name, out var v) && v is Vector4 c ? c : default(Vector4);
-    public float GetFloat(string name) => m_Props.TryGetValue(name, out var v) && v is float f ? f : 0f;
     internal override Object CloneAsset() => new Material(this);
 }
 
@@ -65,9 +59,8 @@ public class Renderer : Component
     [NonSerialized] bool m_Instanced;
 
     public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); m_Instanced = false; } }
-    public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { sharedMaterials = new[] { value }; } }
-    public Material[] materials { get { Instance(); return sharedMaterials; } set { sharedMaterials = value; m_Instanced = true; } }
-    public Material material { get { Instance(); return sharedMaterial; } set { materials = new[] { value }; } }
+    public Material sharedMaterial { set { sharedMaterials = new[] { value }; } }
+    public Material[] materials { get { Instance(); return sharedMaterials; } }
 
     /// <summary>Like Unity, the first use of materials gives this renderer its own copies.</summary>
     void Instance()
@@ -83,7 +76,6 @@ public class MeshRenderer : Renderer { }
 
 public class SpriteRenderer : Renderer
 {
-    public Sprite sprite;
     public Color color = Color.white;
 }
 
@@ -97,38 +89,27 @@ public class BoxCollider : Collider
     public Vector3 center, size = Vector3.one;
 }
 
-public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+public enum ForceMode { VelocityChange = 2 }
 
-/// <summary>Keeps the velocity that forces give it; nothing is simulated.</summary>
 public class Rigidbody : Component
 {
-    public Vector3 velocity;
-    public float mass = 1f;
-
-    public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-    {
-        const float dt = 0.02f;
-        velocity += mode == ForceMode.Force ? force * (dt / mass) : mode == ForceMode.Acceleration ? force * dt : mode == ForceMode.Impulse ? force / mass : force;
-    }
+    public void AddForce(Vector3 force, ForceMode mode) { }
 }
 
 public class Collision
 {
-    public Collision(GameObject other) { gameObject = other; }
-    public GameObject gameObject { get; private set; }
+    public GameObject gameObject { get; }
     public Transform transform => gameObject.transform;
 }
 
-/// <summary>Alive for duration seconds of game time after Play (or after its object becomes active, with playOnAwake).</summary>
+/// <summary>Alive for duration seconds of game time after Play (or after its object becomes active).</summary>
 public class ParticleSystem : Component
 {
     public float duration = 1f;
-    public bool loop, playOnAwake = true;
     [NonSerialized] double m_End = -1;
 
-    void OnEnable() { if (playOnAwake) Play(); }
-    public void Play() => m_End = loop ? double.MaxValue : Engine.s_Time + duration;
-    public void Stop() => m_End = -1;
+    void OnEnable() { Play(); }
+    public void Play() => m_End = Engine.s_Time + duration;
     public bool isPlaying => Engine.s_Time < m_End - 1e-6;
     public bool IsAlive() => isPlaying;
 }
@@ -136,7 +117,6 @@ public class ParticleSystem : Component
 public class TextMesh : Component
 {
     public string text = "";
-    public Color color = Color.white;
 }
 
 /// <summary>isPlaying stays true for length seconds of game time after Play.</summary>
@@ -146,13 +126,11 @@ public class Animation : Behaviour
     [NonSerialized] double m_End = -1;
 
     public bool Play() { m_End = Engine.s_Time + length; return true; }
-    public void Stop() => m_End = -1;
     public bool isPlaying => Engine.s_Time < m_End - 1e-6;
 }
 
 public class Camera : Behaviour
 {
-    /// <summary>The enabled Camera on the first live active object tagged "MainCamera".</summary>
     public static Camera main
     {
         get
@@ -160,27 +138,20 @@ public class Camera : Behaviour
             foreach (var go in Engine.LiveObjects())
             {
                 var c = go.tag == "MainCamera" && go.activeInHierarchy ? go.GetComponent<Camera>() : null;
-                if (c != null && c.enabled) return c;
+                if (c != null) return c;
             }
             return null;
         }
     }
 }
 
-/// <summary>isPlaying stays true for the clip's length of game time after Play (until Stop when looping).</summary>
 public class AudioSource : Behaviour
 {
     public AudioClip clip;
     public float volume = 1f;
-    public bool loop, playOnAwake = true;
-    [NonSerialized] bool m_Playing;
-    [NonSerialized] double m_Start;
+    public bool loop;
 
-    void OnEnable() { if (playOnAwake && clip != null) Play(); }
-    public void Play() { m_Playing = true; m_Start = Engine.s_Time; }
-    public void PlayDelayed(float delay) { m_Playing = true; m_Start = Engine.s_Time + delay; }
-    public void Stop() => m_Playing = false;
-    public bool isPlaying => m_Playing && clip != null && (loop || Engine.s_Time < m_Start + clip.length - 1e-6);
+    public void Play() { }
     public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
     public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip == null) Debug.LogError("PlayOneShot was called with a null AudioClip."); }
 }
@@ -193,7 +164,7 @@ public class Canvas : Behaviour
 public class CanvasGroup : Behaviour
 {
     public float alpha = 1f;
-    public bool blocksRaycasts = true, interactable = true;
+    public bool blocksRaycasts = true;
 }
 
 public struct LayerMask
@@ -212,7 +183,7 @@ public struct LayerMask
     }
 }
 
-public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
+public enum RuntimePlatform { WindowsEditor = 7, LinuxPlayer = 13 }
 
 public static class Application
 {
@@ -224,10 +195,9 @@ public static class Application
     public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
     public static string persistentDataPath => Path.GetFullPath(Engine.SaveFolder);
     public static int targetFrameRate { get; set; } = -1;
-    public static void Quit() => Engine.QuitRequested = true;
 }
 
-public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+public enum ScreenOrientation { LandscapeLeft = 3, AutoRotation = 5 }
 
 public static class Screen
 {

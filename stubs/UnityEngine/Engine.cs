@@ -20,8 +20,6 @@ public static class Engine
     /// <summary>Scene names in build-index order.</summary>
     public static string[] SceneNames = new string[0];
     public static string SaveFolder = "save";
-    /// <summary>Set by Application.Quit.</summary>
-    public static bool QuitRequested;
 
     internal static int s_Frame;
     internal static double s_Time;
@@ -60,12 +58,6 @@ public static class Engine
         f.SetValue(target, inner);
     }
 
-    public static object GetField(object target, string path)
-    {
-        foreach (var part in path.Split('.')) target = FindField(target.GetType(), part).GetValue(target);
-        return target;
-    }
-
     static FieldInfo FindField(Type t, string name)
     {
         for (var b = t; b != null; b = b.BaseType)
@@ -75,8 +67,6 @@ public static class Engine
         }
         throw new MissingFieldException(t.Name, name);
     }
-
-    // ---- messages and lifecycle ----
 
     internal static MethodInfo FindMethod(Type t, string name)
     {
@@ -98,17 +88,17 @@ public static class Engine
         return null;
     }
 
-    internal static void SendMessage(GameObject go, string name, object value, bool withValue)
+    internal static void SendMessage(GameObject go, string name)
     {
         bool any = false;
         foreach (var c in go.m_Components.ToArray())
         {
             MethodInfo m = null;
             for (var b = c.GetType(); b != null && m == null && c is MonoBehaviour; b = b.BaseType)
-                m = Array.Find(b.GetMethods(Declared), mi => mi.Name == name && mi.GetParameters().Length <= (withValue ? 1 : 0));
+                m = Array.Find(b.GetMethods(Declared), mi => mi.Name == name && mi.GetParameters().Length == 0);
             if (m == null || c.m_Destroyed) continue;
             any = true;
-            Call(m, c, m.GetParameters().Length == 0 ? null : new[] { value });
+            Call(m, c, null);
         }
         if (!any) Debug.LogError("SendMessage " + name + " has no receiver!");
     }
@@ -122,7 +112,7 @@ public static class Engine
             s_StartQueue.Add(c);
             Send(c, "Awake");
         }
-        if (c.IsOn && !c.m_Destroyed && c.m_GameObject.activeInHierarchy) Send(c, "OnEnable");
+        if (!c.m_Destroyed && c.m_GameObject.activeInHierarchy) Send(c, "OnEnable");
     }
 
     static void Activate(GameObject go)
@@ -136,10 +126,7 @@ public static class Engine
     static void Deactivate(GameObject go)
     {
         foreach (var c in go.m_Components.ToArray())
-        {
-            if (c.m_Awoken && c.IsOn) Send(c, "OnDisable");
             if (c is MonoBehaviour mb) mb.StopAllCoroutines();
-        }
         foreach (var t in go.m_Transform.m_Children.ToArray())
             if (t.m_GameObject.m_ActiveSelf) Deactivate(t.m_GameObject);
     }
@@ -180,9 +167,7 @@ public static class Engine
     internal static T[] Collect<T>(GameObject go, bool children, bool inactive, bool all) =>
         Collect(go, typeof(T), children, inactive, all).ConvertAll(c => (T)(object)c).ToArray();
 
-    // ---- cloning ----
-
-    internal static Object Clone(Object original, Transform parent, bool worldSpace, bool hasPos, Vector3 pos, Quaternion rot)
+    internal static Object Clone(Object original, Transform parent, bool hasPos, Vector3 pos, Quaternion rot)
     {
         if ((object)original == null) throw new ArgumentException("The Object you want to instantiate is null.");
         GameObject src = original is Component oc ? oc.gameObject : original as GameObject;
@@ -199,7 +184,6 @@ public static class Engine
         root.m_Name = src.m_Name + "(Clone)";
         Transform rt = root.m_Transform;
         if (parent != null) rt.SetParent(parent, false);
-        if (worldSpace) { rt.position = src.m_Transform.position; rt.rotation = src.m_Transform.rotation; }
         if (hasPos) { rt.position = pos; rt.rotation = rot; }
         if (!root.m_Template && root.activeInHierarchy) Activate(root);
         return original is Component ? map[original] : root;
@@ -221,15 +205,12 @@ public static class Engine
             var d = (Component)Activator.CreateInstance(c.GetType(), true);
             d.m_GameObject = go;
             go.m_Components.Add(d);
-            if (c is Behaviour b) ((Behaviour)d).m_Enabled = b.m_Enabled;
             map[c] = d;
             pairs.Add((c, d));
         }
         foreach (var child in st.m_Children) Shell(child.m_GameObject, t, map, pairs);
         return go;
     }
-
-    // ---- destroy ----
 
     internal static void DestroyLater(Object obj, float t)
     {
@@ -254,14 +235,13 @@ public static class Engine
         if ((object)o == null || o.m_Destroyed) return;
         if (o is GameObject go) DestroyObject(go);
         else if (o is Transform) Debug.LogError("Can't destroy Transform component of '" + o.name + "'. Destroying the transform component is not allowed.");
-        else if (o is Component c) { DestroyComponent(c, c.m_GameObject.activeInHierarchy); c.m_GameObject.m_Components.Remove(c); }
+        else if (o is Component c) { DestroyComponent(c); c.m_GameObject.m_Components.Remove(c); }
         else o.m_Destroyed = true;
     }
 
-    static void DestroyComponent(Component c, bool active)
+    static void DestroyComponent(Component c)
     {
         if (c.m_Destroyed) return;
-        if (c.m_Awoken && active && c.IsOn) Send(c, "OnDisable");
         if (c.m_Awoken) Send(c, "OnDestroy");
         if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); mb.CancelInvoke(); }
         c.m_Destroyed = true;
@@ -271,8 +251,7 @@ public static class Engine
     {
         if (go.m_Dying) return;
         go.m_Dying = true;
-        bool active = go.activeInHierarchy;
-        foreach (var c in go.m_Components.ToArray()) DestroyComponent(c, active);
+        foreach (var c in go.m_Components.ToArray()) DestroyComponent(c);
         foreach (var t in go.m_Transform.m_Children.ToArray()) DestroyObject(t.m_GameObject);
         go.m_Transform.m_Parent?.m_Children.Remove(go.m_Transform);
         go.m_Transform.m_Parent = null;
@@ -288,21 +267,19 @@ public static class Engine
         FlushDestroys();
     }
 
-    // ---- coroutines and invokes ----
-
     internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
     {
-        var c = new Coroutine { m_Owner = owner, m_Root = routine };
+        var c = new Coroutine { m_Owner = owner };
         c.m_Stack.Push(routine);
         s_Coroutines.Add(c);
         Step(c);
         return c;
     }
 
-    internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
+    internal static void StopCoroutines(MonoBehaviour owner)
     {
         foreach (var c in s_Coroutines)
-            if (c.m_Owner == (object)owner && (routine == null || c.m_Root == routine)) c.m_Done = true;
+            if (c.m_Owner == (object)owner) c.m_Done = true;
     }
 
     /// <summary>Runs the coroutine up to its next yield; a yielded IEnumerator runs nested, its parent resuming after it.</summary>
@@ -345,10 +322,7 @@ public static class Engine
     }
 
     internal static void AddInvoke(MonoBehaviour b, string name, float delay) => s_Invokes.Add((b, name, s_Time + delay, s_Frame));
-    internal static void CancelInvoke(MonoBehaviour b, string name) => s_Invokes.RemoveAll(i => i.b == (object)b && (name == null || i.name == name));
-    internal static bool IsInvoking(MonoBehaviour b, string name) => s_Invokes.Exists(i => i.b == (object)b && (name == null || i.name == name));
-
-    // ---- the frame ----
+    internal static void CancelInvoke(MonoBehaviour b) => s_Invokes.RemoveAll(i => i.b == (object)b);
 
     /// <summary>Runs one frame: main-thread actions, scene loads, Start, Update, coroutines, Invokes, destroys; game time advances 1/30 s.</summary>
     public static void Frame()
@@ -362,14 +336,14 @@ public static class Engine
         }
         foreach (var op in s_Ops.ToArray())
         {
-            if (!op.allowSceneActivation || !s_Ops.Remove(op)) continue;
+            if (!s_Ops.Remove(op)) continue;
             try { op.m_Run(); }
             catch (Exception e) { Debug.LogException(e); }
             op.Finish();
         }
         foreach (var c in s_StartQueue.ToArray())
         {
-            if (!c.m_Destroyed && (!c.IsOn || !c.m_GameObject.activeInHierarchy)) continue;
+            if (!c.m_Destroyed && !c.m_GameObject.activeInHierarchy) continue;
             s_StartQueue.Remove(c);
             if (c.m_Destroyed) continue;
             c.m_Started = true;
@@ -377,7 +351,7 @@ public static class Engine
         }
         foreach (var go in s_All.ToArray())
             foreach (var c in go.m_Components.ToArray())
-                if (c.m_Started && !c.m_Destroyed && c.IsOn && go.activeInHierarchy) Send(c, "Update");
+                if (c.m_Started && !c.m_Destroyed && go.activeInHierarchy) Send(c, "Update");
         foreach (var c in s_Coroutines.ToArray())
         {
             if (!c.m_Done && c.m_Owner.m_Destroyed) c.m_Done = true;
@@ -405,18 +379,15 @@ public static class Engine
     }
 }
 
-public class YieldInstruction { }
-
-public sealed class WaitForSeconds : YieldInstruction
+public sealed class WaitForSeconds
 {
     internal float m_Seconds;
     public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 }
 
-public sealed class Coroutine : YieldInstruction
+public sealed class Coroutine
 {
     internal MonoBehaviour m_Owner;
-    internal IEnumerator m_Root;
     internal Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
     internal object m_Wait;
     internal int m_WaitFrame;
@@ -425,13 +396,10 @@ public sealed class Coroutine : YieldInstruction
 }
 
 /// <summary>Done at once, or (scene loads) carried out at the start of the next frame.</summary>
-public class AsyncOperation : YieldInstruction
+public class AsyncOperation
 {
     internal Action m_Run;
-    public bool allowSceneActivation = true;
     public bool isDone { get; private set; }
-    public float progress => isDone ? 1f : 0.9f;
-    public event Action<AsyncOperation> completed;
 
     internal AsyncOperation(Action run)
     {
@@ -443,7 +411,6 @@ public class AsyncOperation : YieldInstruction
     internal void Finish()
     {
         isDone = true;
-        completed?.Invoke(this);
     }
 }
 
@@ -458,13 +425,9 @@ public class MonoBehaviour : Behaviour
     }
 
     public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Done = true; }
-    public void StopCoroutine(IEnumerator routine) { if (routine != null) Engine.StopCoroutines(this, routine); }
-    public void StopAllCoroutines() => Engine.StopCoroutines(this, null);
+    public void StopAllCoroutines() => Engine.StopCoroutines(this);
     public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
-    public void CancelInvoke() => Engine.CancelInvoke(this, null);
-    public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-    public bool IsInvoking() => Engine.IsInvoking(this, null);
-    public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
+    public void CancelInvoke() => Engine.CancelInvoke(this);
 }
 
 public static class Time

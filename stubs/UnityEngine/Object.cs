@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Object, GameObject, Component, Behaviour and Transform.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
 using UnityEngine.SceneManagement;
@@ -21,8 +20,6 @@ public class Object
     }
 
     public int GetInstanceID() => m_Id;
-    public override string ToString() => name + " (" + GetType().FullName + ")";
-    public override int GetHashCode() => m_Id;
     public override bool Equals(object other) => other is Object o ? Same(this, o) : other == null && m_Destroyed;
 
     static bool Same(Object a, Object b)
@@ -42,14 +39,12 @@ public class Object
         return copy;
     }
 
-    public static Object Instantiate(Object original) => Engine.Clone(original, null, false, false, default, default);
-    public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, false, false, default, default);
-    public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Engine.Clone(original, parent, instantiateInWorldSpace, false, default, default);
-    public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, null, false, true, position, rotation);
-    public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Engine.Clone(original, parent, false, true, position, rotation);
+    public static Object Instantiate(Object original) => Engine.Clone(original, null, false, default, default);
+    public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, false, default, default);
+    public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, null, true, position, rotation);
+    public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Engine.Clone(original, parent, true, position, rotation);
     public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
     public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-    public static T Instantiate<T>(T original, Transform parent, bool worldSpace) where T : Object => (T)Instantiate((Object)original, parent, worldSpace);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
@@ -79,7 +74,7 @@ public class Object
     }
 }
 
-public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+public enum PrimitiveType { Cube }
 
 public sealed class GameObject : Object
 {
@@ -89,8 +84,6 @@ public sealed class GameObject : Object
     internal SceneData m_Scene;
     public int layer;
     public string tag = "Untagged";
-
-    public GameObject() : this("New Game Object") { }
 
     public GameObject(string name, params Type[] components)
     {
@@ -103,11 +96,8 @@ public sealed class GameObject : Object
     }
 
     public Transform transform => m_Transform;
-    public GameObject gameObject => this;
     public bool activeSelf => m_ActiveSelf;
     public bool activeInHierarchy => m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.m_GameObject.activeInHierarchy);
-    public Scene scene => new Scene(m_Transform.root.m_GameObject.m_Scene);
-    public bool CompareTag(string t) => tag == t;
 
     public void SetActive(bool value)
     {
@@ -122,8 +112,7 @@ public sealed class GameObject : Object
     public Component AddComponent(Type type)
     {
         foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-            foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                if (req != null && GetComponent(req) == null) AddComponent(req);
+            if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
         var c = (Component)Activator.CreateInstance(type, true);
         c.m_GameObject = this;
         m_Components.Add(c);
@@ -135,10 +124,9 @@ public sealed class GameObject : Object
     public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
     public Component GetComponent(Type type) => m_Components.Find(c => !c.m_Destroyed && type.IsInstanceOfType(c));
     public T[] GetComponents<T>() => Engine.Collect<T>(this, false, false, true);
-    public Component[] GetComponents(Type type) => Engine.Collect(this, type, false, false, true).ToArray();
-    public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Engine.Collect<T>(this, true, includeInactive, true);
+    public T[] GetComponentsInChildren<T>(bool includeInactive) => Engine.Collect<T>(this, true, includeInactive, true);
 
-    public T GetComponentInChildren<T>(bool includeInactive = false)
+    public T GetComponentInChildren<T>(bool includeInactive)
     {
         var a = Engine.Collect(this, typeof(T), true, includeInactive, false);
         return a.Count > 0 ? (T)(object)a[0] : default(T);
@@ -154,23 +142,8 @@ public sealed class GameObject : Object
         return default(T);
     }
 
-    public void SendMessage(string methodName) => Engine.SendMessage(this, methodName, null, false);
-    public void SendMessage(string methodName, object value) => Engine.SendMessage(this, methodName, value, true);
+    public void SendMessage(string methodName) => Engine.SendMessage(this, methodName);
 
-    /// <summary>An active live object by name, or by a path from a root object ("Root/Child").</summary>
-    public static GameObject Find(string name)
-    {
-        string[] parts = name.Trim('/').Split('/');
-        foreach (var go in Engine.LiveObjects())
-        {
-            if (go.m_Name != parts[0] || !go.activeInHierarchy || parts.Length > 1 && go.m_Transform.m_Parent != null) continue;
-            var t = parts.Length == 1 ? go.m_Transform : go.m_Transform.Find(string.Join("/", parts, 1, parts.Length - 1));
-            if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-        }
-        return null;
-    }
-
-    /// <summary>A GameObject with a MeshRenderer and a BoxCollider.</summary>
     public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString(), typeof(MeshRenderer), typeof(BoxCollider));
 }
 
@@ -181,41 +154,18 @@ public class Component : Object
 
     public GameObject gameObject => m_GameObject;
     public Transform transform => m_GameObject.m_Transform;
-    public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
-    public bool CompareTag(string t) => m_GameObject.tag == t;
-    internal virtual bool IsOn => true;
+    public string tag { get { return m_GameObject.tag; } }
 
     public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
-    public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
     public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-    public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-    public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-    public Component[] GetComponents(Type type) => m_GameObject.GetComponents(type);
     public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
     public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
 }
 
-public class Behaviour : Component
-{
-    internal bool m_Enabled = true;
+public class Behaviour : Component { }
 
-    public bool enabled
-    {
-        get { return m_Enabled; }
-        set
-        {
-            if (m_Enabled == value) return;
-            m_Enabled = value;
-            if (m_Awoken && !m_GameObject.m_Template && m_GameObject.activeInHierarchy) Engine.Send(this, value ? "OnEnable" : "OnDisable");
-        }
-    }
-
-    internal override bool IsOn => m_Enabled;
-    public bool isActiveAndEnabled => m_Enabled && m_GameObject.activeInHierarchy;
-}
-
-public class Transform : Component, IEnumerable
+public class Transform : Component
 {
     internal Transform m_Parent;
     internal List<Transform> m_Children = new List<Transform>();
@@ -223,11 +173,10 @@ public class Transform : Component, IEnumerable
     public Quaternion localRotation = Quaternion.identity;
     public Vector3 localScale = Vector3.one;
 
-    public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
+    public Transform parent { get { return m_Parent; } }
     public Transform root => m_Parent == null ? this : m_Parent.root;
     public int childCount => m_Children.Count;
     public Transform GetChild(int index) => m_Children[index];
-    public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
     public Vector3 position
     {
@@ -242,7 +191,6 @@ public class Transform : Component, IEnumerable
     }
 
     public Vector3 lossyScale => m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale);
-    public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
     public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
     public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
     public Vector3 up => rotation * Vector3.up;
@@ -267,8 +215,6 @@ public class Transform : Component, IEnumerable
         Vector3 d = worldPosition - position;
         if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d, Vector3.up);
     }
-
-    public void SetParent(Transform p) => SetParent(p, true);
 
     public void SetParent(Transform p, bool worldPositionStays)
     {
@@ -300,8 +246,6 @@ public class Transform : Component, IEnumerable
             if ((t = t.m_Children.Find(c => c.m_GameObject.m_Name == part)) == null) return null;
         return t;
     }
-
-    public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
 
     public void SetSiblingIndex(int index)
     {

@@ -8,7 +8,6 @@ internal sealed class SceneData
 {
     public string name;
     public int buildIndex;
-    public bool loaded = true;
 }
 
 public struct Scene
@@ -18,7 +17,6 @@ public struct Scene
 
     public string name => m_Data?.name;
     public int buildIndex => m_Data == null ? -1 : m_Data.buildIndex;
-    public bool IsValid() => m_Data != null && m_Data.loaded;
 }
 
 public enum LoadSceneMode { Single, Additive }
@@ -38,16 +36,15 @@ public static class SceneManager
 
     /// <summary>Loads at once: a Single load first destroys every root object not kept by DontDestroyOnLoad.</summary>
     public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneName, mode);
-    public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Load(NameOf(sceneBuildIndex), mode);
 
     /// <summary>The load happens at the start of the next frame.</summary>
-    public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+    public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
     {
         if (Array.IndexOf(Engine.SceneNames, sceneName) < 0) { NotInBuild(sceneName); return null; }
         return new AsyncOperation(() => Load(sceneName, mode));
     }
 
-    public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(NameOf(sceneBuildIndex), mode);
+    public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => LoadSceneAsync(NameOf(sceneBuildIndex), mode);
 
     public static AsyncOperation UnloadSceneAsync(Scene scene)
     {
@@ -80,7 +77,7 @@ public static class SceneManager
             var old = s_Loaded.ToArray();
             s_Loaded.Clear();
             s_Active = null;
-            foreach (var s in old) { s.loaded = false; Raise(() => sceneUnloaded?.Invoke(new Scene(s))); }
+            foreach (var s in old) Raise(() => sceneUnloaded?.Invoke(new Scene(s)));
         }
         var scene = new SceneData { name = name, buildIndex = index };
         s_Loaded.Add(scene);
@@ -98,7 +95,6 @@ public static class SceneManager
         if (!s_Loaded.Contains(scene)) return;
         DestroyRoots(scene, false);
         s_Loaded.Remove(scene);
-        scene.loaded = false;
         if (s_Active == scene) s_Active = s_Loaded.Count > 0 ? s_Loaded[0] : null;
         Raise(() => sceneUnloaded?.Invoke(new Scene(scene)));
     }

@@ -8,28 +8,12 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        readonly Dictionary<string, float> m_Params = new Dictionary<string, float>();
-
-        public bool SetFloat(string name, float value) { m_Params[name] = value; return true; }
-        public bool GetFloat(string name, out float value) => m_Params.TryGetValue(name, out value);
+        public bool SetFloat(string name, float value) { return true; }
     }
 }
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-
-    [Serializable]
-    public class UnityEvent
-    {
-        [NonSerialized] readonly List<UnityAction> m_Calls = new List<UnityAction>();
-
-        public void AddListener(UnityAction call) => m_Calls.Add(call);
-        public void RemoveAllListeners() => m_Calls.Clear();
-        public void Invoke() { foreach (var c in m_Calls.ToArray()) c(); }
-    }
-
     [Serializable]
     public class PersistentCall
     {
@@ -41,16 +25,12 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0>
     {
-        [NonSerialized] readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
         [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-        public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
         public void AddPersistentListener(Object target, string method) => m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = method });
-        public void RemoveAllListeners() => m_Calls.Clear();
         public void Invoke(T0 arg0)
         {
             foreach (var p in m_PersistentCalls) p.m_Target.GetType().GetMethod(p.m_MethodName).Invoke(p.m_Target, new object[] { arg0 });
-            foreach (var c in m_Calls.ToArray()) c(arg0);
         }
     }
 }
@@ -60,13 +40,11 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
     }
 
     public class Image : Graphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
         public void SetNativeSize() { }
     }
 
@@ -87,10 +65,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : UIBehaviour
-    {
-        [NonSerialized] public UnityEvent onClick = new UnityEvent();
-    }
+    public class Button : UIBehaviour { }
 
     public class Slider : UIBehaviour
     {
