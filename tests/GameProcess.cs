@@ -12,8 +12,11 @@ public sealed class GameProcess : IDisposable
     readonly List<string> m_Lines = new List<string>();
     int m_Read;
 
+    public readonly string Name;
+
     public GameProcess(string name, string save, int port)
     {
+        Name = name;
         var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Game.dll"))
         {
             RedirectStandardInput = true,

@@ -78,9 +78,12 @@ public class ProcessTests
                 other.Expect("Player board " + cell + ": ");
             }
             string won = first.Expect("[Label_Name1]");
+            Assert.EndsWith("[Label_Name1] " + other.Name, won);
             Assert.Contains("[Label_Result] VICTORY", won + first.Expect("[Label_Award1]"));
             Assert.Contains("LEADERBOARD_ID_PVP = 10", first.Expect("LEADERBOARD_ID_PVP"));
-            Assert.Contains("[Label_Result] DEFEAT", other.Expect("[Label_Award1]"));
+            string lost = other.Expect("[Label_Award1]");
+            Assert.Contains("[Label_Result] DEFEAT", lost);
+            Assert.Contains("[Label_Name1] " + first.Name, lost);
 
             // A second match in the same games: one shot, then a surrender.
             first.Send("press BattleResultWin CloseWindow", "wait 2");

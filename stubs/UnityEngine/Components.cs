@@ -91,9 +91,12 @@ public class BoxCollider : Collider
 
 public enum ForceMode { VelocityChange = 2 }
 
+/// <summary>Keeps its velocity; no body moves.</summary>
 public class Rigidbody : Component
 {
-    public void AddForce(Vector3 force, ForceMode mode) { }
+    public Vector3 velocity;
+
+    public void AddForce(Vector3 force, ForceMode mode) => velocity = velocity + force;
 }
 
 public class Collision
@@ -149,9 +152,9 @@ public class AudioSource : Behaviour
 {
     public AudioClip clip;
     public float volume = 1f;
-    public bool loop;
+    public bool loop, isPlaying;
 
-    public void Play() { }
+    public void Play() => isPlaying = true;
     public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
     public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip == null) Debug.LogError("PlayOneShot was called with a null AudioClip."); }
 }
