@@ -63,6 +63,7 @@ namespace AssetBundles
         // There are no bundle files to read.
         public static void SetSourceAssetBundleDirectory(string relativePath)
         {
+            // The bundles are what the player's content registers; there is no folder to read.
         }
 
         public static AssetBundleLoadOperation Initialize()

@@ -45,7 +45,7 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite;
-        public void SetNativeSize() { }
+        public void SetNativeSize() { } // A placeholder sprite has no size.
     }
 
     public class Text : Graphic
