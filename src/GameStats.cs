@@ -119,10 +119,9 @@ public class GameStats : MonoBehaviour
             {
                 case E_Stats.IN_Money:
                     tmp = Dic_Stats[_stats] + delta;
-                    // Only spending feeds achievement 01, and it passes the negative delta
-                    // straight through, e.g. spending 30 coins sends -30.
+                    // Only spending feeds achievement 01, as the amount spent, e.g. spending 30 coins sends 30.
                     if (delta < 0)
-                        AchievementUpdate("ACHIEVEMENT_ID_01", delta);
+                        AchievementUpdate("ACHIEVEMENT_ID_01", -delta);
                     break;
                 case E_Stats.IN_PVPNum:
                     tmp = Dic_Stats[_stats] + 1;

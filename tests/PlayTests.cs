@@ -71,6 +71,7 @@ public class PlayTests
         Run("drag Ship_1002 75 75", "wait 1");
         Assert.Contains("Ship_1002 back beside the board", Run("drag Ship_1002 150 35", "wait 1"));
         Assert.True(Card(1002).CheackBolder());
+        Assert.Contains("Ship_1002 back beside the board", Run("drag Ship_1002 75 75", "drag Ship_1002 -15 5", "wait 1"));
     }
 
     [Fact]
@@ -116,6 +117,7 @@ public class PlayTests
 
         string output = Run("press FormationWin ButtonEvent_Start", "wait 8");
         Assert.Contains("Fleet ready: 10 ships, 1 anti-air pieces", output);
+        Assert.Contains("achievement ACHIEVEMENT_ID_01 += 100 (total 100)", output);
         Assert.Contains("[Label_State] YOUR TURN", output);
         Assert.Equal(10, Battle.Instance.e_GameMap.GetLastShipCount());
     }

@@ -29,15 +29,15 @@ namespace Razor
         }
 
         /// <summary>
-        /// Distance along each axis is measured as a magnitude, so points behind the origin map to
-        /// positive cells too. With a 100 unit axis and 10 cells, 37 units along it gives cell 3.
+        /// Distance along each axis keeps its sign, so points behind the origin map to negative cells.
+        /// With a 100 unit axis and 10 cells, 37 units along it gives cell 3.
         /// </summary>
         public Vector2 World2Grid(Vector3 wpos)
         {
             Vector3 lpos = wpos - m_Desc.m_Origin.position;
             lpos.y = 0;
-            return new Vector2(Mathf.Floor(Vector3.Project(lpos, m_AxisX).magnitude / m_GridDim.x),
-                Mathf.Floor(Vector3.Project(lpos, m_AxisY).magnitude / m_GridDim.y));
+            return new Vector2(Mathf.Floor(Vector3.Dot(lpos, m_AxisX.normalized) / m_GridDim.x),
+                Mathf.Floor(Vector3.Dot(lpos, m_AxisY.normalized) / m_GridDim.y));
         }
 
         public Vector3 Grid2World(Vector2 grid)
@@ -49,9 +49,7 @@ namespace Razor
 
         public Vector3 Grid2Local(Vector2 grid)
         {
-            // Uses a fixed 10 unit cell instead of m_GridDim, so it matches Grid2World only for 10
-            // unit cells.
-            return new Vector3((grid.x + 0.5f) * 10, 0, (grid.y + 0.5f) * 10);
+            return new Vector3((grid.x + 0.5f) * m_GridDim.x, 0, (grid.y + 0.5f) * m_GridDim.y);
         }
 
         void Start()
