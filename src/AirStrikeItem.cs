@@ -8,18 +8,21 @@ using UnityEngine;
 public class AirStrikeItem : MonoBehaviour, IIteamBase
 {
     protected List<GameVector2> m_Struck = new List<GameVector2>();
+    protected List<GameVector2> m_Area;
 
     public bool ReleaseItem(ItemData item, GameVector2 cell, GameMap board, List<GameVector2> attPos)
     {
         m_Struck.Clear();
+        m_Area = attPos.Count > 0 ? attPos : GameMap.ItemArea(item, cell);
         int down = 0;
-        foreach (GameVector2 pos in attPos.Count > 0 ? attPos : GameMap.ItemArea(item, cell))
+        foreach (GameVector2 pos in m_Area)
         {
             if (MapGrid.CheackBolder(pos) || board.IsShot(pos) || m_Struck.Contains(pos)) continue;
             if (board.IsAirDefence(pos)) down++;
             else m_Struck.Add(pos);
         }
-        if (m_Struck.Count == 0)
+        // Planes shot down over a fully guarded area are still an item used: it strikes nothing.
+        if (m_Struck.Count == 0 && down == 0)
         {
             Debug.Log("Item " + item.id + " at " + cell + ": nothing to strike");
             Destroy(gameObject);
@@ -64,9 +67,12 @@ public class AirStrikeItem : MonoBehaviour, IIteamBase
         Destroy(gameObject);
     }
 
+    /// <summary>
+    /// Hands on the whole area, so the receiving game works out the shot-down from its own pieces.
+    /// </summary>
     public void CheckAttackPos(ref List<GameVector2> list)
     {
-        foreach (GameVector2 pos in m_Struck)
+        foreach (GameVector2 pos in m_Area)
         {
             if (!list.Contains(pos)) list.Add(pos);
         }

@@ -69,6 +69,7 @@ public class ProcessTests
             first.Send("drag BattleItem_2003 295 25");
             first.Expect("Anti-air shot down 6 planes");
             first.Expect("Item 2003 strikes 3 cells");
+            other.Expect("Anti-air shot down 6 planes");
             other.Expect("Player board (7, 0): hit");
             first.Expect("Change :False");
             foreach (GameVector2 cell in ShipCells().Where(c => (c.X != 0 || c.Y > 2) && c != new GameVector2(7, 0)))
@@ -85,12 +86,18 @@ public class ProcessTests
             Assert.Contains("[Label_Result] DEFEAT", lost);
             Assert.Contains("[Label_Name1] " + first.Name, lost);
 
-            // A second match in the same games: one shot, then a surrender.
+            // A second match in the same games: one shot, torpedo planes all shot down over column 9, then a surrender.
             first.Send("press BattleResultWin CloseWindow", "wait 2");
             other.Send("press BattleResultWin CloseWindow", "wait 2");
             sides = Match(alice, bob);
             sides[0].Send("wait 1", "click EnemyBoard 205 5");
             sides[1].Expect("Player board (0, 0): hit");
+            sides[0].Expect("Change :False");
+            sides[0].Send("drag BattleItem_2002 295 5");
+            sides[0].Expect("Anti-air shot down 10 planes");
+            sides[0].Expect("[Label_Power] 70/100");
+            sides[1].Expect("Anti-air shot down 10 planes");
+            sides[1].Expect("[Label_State] YOUR TURN");
             sides[1].Send("press BattleWin ButtonEvent_Surrender", "wait 1", "press AlertWin ButtonEvent_Yes");
             sides[1].Expect("[Label_Result] DEFEAT");
             sides[0].Expect("recive Surrender");
