@@ -1,5 +1,7 @@
+using UnityEngine;
+
 /// <summary>
-/// Holds the language the texts are shown in.
+/// Holds the language the texts are shown in, Chinese when the device's language is Chinese.
 /// </summary>
 public class LocalizationManager
 {
@@ -20,5 +22,6 @@ public class LocalizationManager
         }
     }
 
-    public Language CurLanguage = Language.English;
+    public Language CurLanguage = Application.systemLanguage == SystemLanguage.Chinese || Application.systemLanguage == SystemLanguage.ChineseSimplified
+        || Application.systemLanguage == SystemLanguage.ChineseTraditional ? Language.Chinese : Language.English;
 }

@@ -14,7 +14,7 @@ public sealed class GameProcess : IDisposable
 
     public readonly string Name;
 
-    public GameProcess(string name, string save, int port)
+    public GameProcess(string name, string save, int port, string lang = null)
     {
         Name = name;
         var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Game.dll"))
@@ -27,6 +27,7 @@ public sealed class GameProcess : IDisposable
         info.Environment["GAME_SAVE_DIR"] = save;
         info.Environment["GAME_PLAYER_NAME"] = name;
         info.Environment["GAME_MATCH_PORT"] = port.ToString();
+        if (lang != null) info.Environment["LANG"] = lang;
         m_Process = Process.Start(info);
         m_Process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (m_Lines) m_Lines.Add(e.Data); };
         m_Process.BeginOutputReadLine();

@@ -137,6 +137,17 @@ public class ProcessTests
     }
 
     [Fact]
+    public void Chinese_ADeviceInChineseShowsTheChineseTexts()
+    {
+        using (var game = new GameProcess("Alice", GameProcess.NewSaveFolder(), GameProcess.FreePort(), "zh_CN.UTF-8"))
+        {
+            game.Expect("Lobby ready");
+            game.Send("press LobbyControl ButtonEvent_BattleAI", "wait 1", "press FormationWin ButtonEvent_Start");
+            game.Expect("[MessageInfo] 请先部署全部舰船");
+        }
+    }
+
+    [Fact]
     public void PBuffer_AMessageReadsBackEqual()
     {
         var sent = new C2C_RoundMotion { Item = 2003 };

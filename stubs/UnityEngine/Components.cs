@@ -198,7 +198,11 @@ public static class Application
     public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
     public static string persistentDataPath => Path.GetFullPath(Engine.SaveFolder);
     public static int targetFrameRate { get; set; } = -1;
+    // The device's language stands on the environment's LANG: zh_* is Chinese, anything else English.
+    public static SystemLanguage systemLanguage => (Environment.GetEnvironmentVariable("LANG") ?? "").StartsWith("zh_") ? SystemLanguage.Chinese : SystemLanguage.English;
 }
+
+public enum SystemLanguage { Chinese = 6, English = 10, ChineseSimplified = 40, ChineseTraditional = 41 }
 
 public enum ScreenOrientation { LandscapeLeft = 3, AutoRotation = 5 }
 
