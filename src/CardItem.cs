@@ -28,7 +28,7 @@ public class CardItem : MonoBehaviour,  IBeginDragHandler, IDragHandler,  IEndDr
 	public void OnDrag(PointerEventData eventData)
 	{
 		Debug.Log("Item Drage" + eventData.pointerPressRaycast.worldPosition );
-		transform.position = eventData.pointerPressRaycast.worldPosition;
+		transform.position = eventData.pointerCurrentRaycast.worldPosition;
 	}
 
 	public void OnEndDrag(PointerEventData eventData)

@@ -73,6 +73,9 @@ public class ClientApp : MonoBehaviour
 
     private void OnDestroy()
     {
+        // A later copy destroyed in Awake leaves the live instance's save and SDK alone.
+        if (Instance != this)
+            return;
         GameStats.Instance.GameSaveUpload();
         GameSDK.ShutDown();
     }

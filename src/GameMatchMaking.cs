@@ -161,6 +161,9 @@ public class GameMatchMaking : MonoBehaviour
         }
 
         _curReqLobbyCount++;
+        // A retry leaves the previous match, so its room and handlers stop.
+        if (m_Match != null)
+            m_Match.Quit();
         m_Match = null;
         m_Match = GameSDK.GameMatchMaking().CreateQuickMatch(new AMatch.FMemberUpdate((member, state) =>
         {

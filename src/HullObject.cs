@@ -175,13 +175,13 @@ public class HullObject : MonoBehaviour {
 
 		// A zero or negative time sets the distance at once instead of animating it.
 		if (continueTime <= 0) {
-			Distence = fromDis;
+			Distence = endDis;
 		} else {
 			// Stopping the previous sweep keeps two coroutines from writing Distence at once.
 			if (DisCoroutine != null) {
 				StopCoroutine (DisCoroutine);
 			}
-			DisCoroutine = StartCoroutine (FlashFrame (endDis, fromDis, continueTime));
+			DisCoroutine = StartCoroutine (FlashFrame (fromDis, endDis, continueTime));
 		}
 	}
 

@@ -90,6 +90,8 @@ public class PlayTests
     public void T05_Formation_AntiAirPiecesCostTheirPriceUpToThree()
     {
         Assert.Contains("[Label_Money] 200", Run("drag AirDefenceShop 25 50", "wait 1"));
+        Run("drag AntiAir(Clone) 65 50");
+        Assert.Equal(new Vector3(65, 0, 50), Object.FindObjectOfType<CardItem>().transform.position);
         Assert.Contains("[Label_Money] 300", Run("click AntiAir(Clone)", "wait 1"));
         Assert.Contains("[Label_Money] 0", Run("drag AirDefenceShop 15 50", "drag AirDefenceShop 45 50", "drag AirDefenceShop 85 50", "wait 1"));
         CreatAirdefenceItem shop = Object.FindObjectOfType<CreatAirdefenceItem>();
@@ -155,6 +157,9 @@ public class PlayTests
         Assert.Contains("ACHIEVEMENT_ID_SELF_COMBO_3 unlocked", output);
         Assert.Contains("sunk", output);
         Assert.Contains("[MessageInfo] Enemy ship destroyed!", output + Run("wait 1"));
+        // The sunk hull's wireframe has swept from the near end of its range to the far end.
+        Run("wait 3");
+        Assert.InRange(small.mShipObj.Distence, 90, small.mShipObj.MaskRange[1]);
         Assert.True(Battle.Instance.IsSelfRound);
     }
 

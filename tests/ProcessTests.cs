@@ -34,8 +34,14 @@ public class ProcessTests
         b.Send("press FormationWin ButtonEvent_MatchMaking");
         a.Expect("Matched with Bob");
         b.Expect("Matched with Alice");
-        bool aFirst = a.Expect(" TURN", 60).EndsWith("YOUR TURN");
-        b.Expect(" TURN", 60);
+        string aStart = a.Expect(" TURN", 60), bStart = b.Expect(" TURN", 60);
+        foreach (string start in new[] { aStart, bStart })
+        {
+            // Each side starts once, on the other's ready report, in a second match too.
+            Assert.Single(start.Split('\n'), l => l.Contains("===NextStep"));
+            Assert.Contains("recive BattleReady", start.Substring(0, start.IndexOf("===NextStep")));
+        }
+        bool aFirst = aStart.EndsWith("YOUR TURN");
         return aFirst ? new[] { a, b } : new[] { b, a };
     }
 

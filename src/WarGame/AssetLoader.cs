@@ -161,7 +161,7 @@ namespace WarGame
             UnityEngine.WWW download = new WWW(url + csvFname);
             yield return download;
 
-            if (download.error == null && download.isDone)
+            if ((download.error == null || download.error == string.Empty) && download.isDone)
             {
 
                    StreamReader stream = new StreamReader(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(download.text)));
