@@ -76,7 +76,9 @@ public class ClientApp : MonoBehaviour
         // A later copy destroyed in Awake leaves the live instance's save and SDK alone.
         if (Instance != this)
             return;
-        GameStats.Instance.GameSaveUpload();
+        // Before the lobby has loaded there are no stats to upload yet.
+        if (GameStats.Instance != null)
+            GameStats.Instance.GameSaveUpload();
         GameSDK.ShutDown();
     }
 

@@ -63,6 +63,13 @@ public sealed class GameProcess : IDisposable
         return null;
     }
 
+    /// <summary>Waits for the game to end; returns the lines it printed after the last one found.</summary>
+    public string Rest()
+    {
+        m_Process.WaitForExit();
+        lock (m_Lines) return string.Join("\n", m_Lines.GetRange(m_Read, m_Lines.Count - m_Read));
+    }
+
     public void Dispose()
     {
         try

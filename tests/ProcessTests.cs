@@ -143,6 +143,16 @@ public class ProcessTests
     }
 
     [Fact]
+    public void Quit_BeforeTheLobbyLoadsEndsWithoutAnError()
+    {
+        using (var game = new GameProcess("Alice", GameProcess.NewSaveFolder(), GameProcess.FreePort()))
+        {
+            game.Send("quit");
+            Assert.DoesNotContain("Exception", game.Rest());
+        }
+    }
+
+    [Fact]
     public void Chinese_ADeviceInChineseShowsTheChineseTexts()
     {
         using (var game = new GameProcess("Alice", GameProcess.NewSaveFolder(), GameProcess.FreePort(), "zh_CN.UTF-8"))
