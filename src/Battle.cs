@@ -68,7 +68,7 @@ public class Battle : MonoBehaviour
             {
                 var pkt = new C2S_BattleReady();
                 pkt.ID = TUtility.GetRandom().Next(10000);
-                var data = PBuffer.Serialize(2, pkt);
+                var data = PBuffer.Serialize((int)P2PBattleDefine.C2C.Protocol.Protocol_BattleReady, pkt);
                 GameMatchMaking.Instance.Func_SendP2PPacket(data);
                 // The local slot now holds the new number while the peer slot keeps its old one,
                 // so the next peer report is compared against this value.
@@ -147,7 +147,7 @@ public class Battle : MonoBehaviour
         {
             var pkt = new C2S_BattleReady();
             pkt.ID = TUtility.GetRandom().Next(10000);
-            var data = PBuffer.Serialize(2, pkt);
+            var data = PBuffer.Serialize((int)P2PBattleDefine.C2C.Protocol.Protocol_BattleReady, pkt);
             // A failed send is handled as a lost connection, which returns to the lobby here
             // because BattleGuid is still empty at this point.
             if (GameMatchMaking.Instance.Func_SendP2PPacket(data))
@@ -644,7 +644,7 @@ public class Battle : MonoBehaviour
             v2._Y = item.Y;
             data2.AttackPos.Add(v2);
         }
-        byte[] data = PBuffer.Serialize(4, data2);
+        byte[] data = PBuffer.Serialize((int)P2PBattleDefine.C2C.Protocol.Protocol_RoundMotion, data2);
         if (!GameMatchMaking.Instance.Func_SendP2PPacket(data))
         {
             P2P_LostConnect();

@@ -121,7 +121,7 @@ public class BattleWin : WindowBase
                     c2c.IsSurrender = true;
                     // In P2P the surrender packet is sent before ending the local game so the
                     // opponent learns of it.
-                    byte[] _byte = PBuffer.Serialize<C2C_Surrender>(5, c2c);
+                    byte[] _byte = PBuffer.Serialize((int)P2PBattleDefine.C2C.Protocol.Protocol_Surrender, c2c);
                     GameMatchMaking.Instance.Func_SendP2PPacket(_byte);
                     Battle.Instance.GameOver(false, false);
                 }

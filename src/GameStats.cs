@@ -86,7 +86,7 @@ public class GameStats : MonoBehaviour
 
         // The local PlayerPrefs copy is loaded first so stats are usable before the cloud download
         // finishes; an empty string means a first run and all stats stay 0.
-        string SaveDataStr = PlayerPrefs.GetString("Nemesis_GameSave");
+        string SaveDataStr = PlayerPrefs.GetString(ClientApp.DATA_KEY_SAVE);
         if (string.IsNullOrEmpty(SaveDataStr))
         {
             m_GameSave = new GameSave();
@@ -196,7 +196,7 @@ public class GameStats : MonoBehaviour
                 BannerCompoent.Instance.DestroyBanner();
                 InterstitialAdCompoement.InterstitialAd.DestroyInsertAds();
             }
-            PlayerPrefs.SetString("Nemesis_GameSave", m_GameSave.SaveToString());
+            PlayerPrefs.SetString(ClientApp.DATA_KEY_SAVE, m_GameSave.SaveToString());
             // Set last, inside the callback, so uploads stay blocked until the cloud copy has been
             // merged; otherwise a fresh install could push zeros over the cloud save.
             _GameSaveDownload = true;
@@ -214,7 +214,7 @@ public class GameStats : MonoBehaviour
         m_GameSave.PVP_NUM = PVPNum;
         m_GameSave.REMOVE_ADS = RemoveADS;
         GameSDK.Utility().GameSaveUpload(m_GameSave.SaveToString());
-        PlayerPrefs.SetString("Nemesis_GameSave", m_GameSave.SaveToString());
+        PlayerPrefs.SetString(ClientApp.DATA_KEY_SAVE, m_GameSave.SaveToString());
     }
 
     /// <summary>
