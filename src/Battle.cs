@@ -50,7 +50,7 @@ public class Battle : MonoBehaviour
     public static bool AIBattle = true;
     public static BattleType m_GameType = BattleType.PVE;
 
-    protected static int[] SomeLoadStatus = new int[2] { -1, -1 };
+    protected static int[] LoadStatus = new int[2] { -1, -1 };
 
     /// <summary>
     /// Both sides report a random number; once both are known, equal values make this side send a
@@ -59,12 +59,12 @@ public class Battle : MonoBehaviour
     /// </summary>
     public static void PlayerLoaded(int random, bool self)
     {
-        if (self) { SomeLoadStatus[0] = random; }
-        else { SomeLoadStatus[1] = random; }
+        if (self) { LoadStatus[0] = random; }
+        else { LoadStatus[1] = random; }
 
-        if (SomeLoadStatus[0] >= 0 && SomeLoadStatus[1] >= 0)
+        if (LoadStatus[0] >= 0 && LoadStatus[1] >= 0)
         {
-            if (SomeLoadStatus[0] == SomeLoadStatus[1])
+            if (LoadStatus[0] == LoadStatus[1])
             {
                 var pkt = new C2S_BattleReady();
                 pkt.ID = TUtility.GetRandom().Next(10000);
@@ -72,13 +72,13 @@ public class Battle : MonoBehaviour
                 GameMatchMaking.Instance.Func_SendP2PPacket(data);
                 // The local slot now holds the new number while the peer slot keeps its old one,
                 // so the next peer report is compared against this value.
-                SomeLoadStatus[0] = pkt.ID;
+                LoadStatus[0] = pkt.ID;
             }
             else
             {
                 // GameStart inverts this flag before NextStep(true) flips it back, so true here
                 // means this side takes the first turn.
-                Battle.Instance.S2C_GameStart("GameStart", SomeLoadStatus[0] > SomeLoadStatus[1]);
+                Battle.Instance.S2C_GameStart("GameStart", LoadStatus[0] > LoadStatus[1]);
             }
         }
     }
@@ -431,8 +431,8 @@ public class Battle : MonoBehaviour
         var IteamObject = Instantiate(GameData.DataManger.GetItemObj(item.id), GamePos, map.m_Desc.m_Origin.rotation) as GameObject;
         IteamObject.transform.forward = map.m_Desc.m_Origin.forward * -1;
 
-        var Icompont = IteamObject.GetComponent<IIteamBase>();
-        bool success = Icompont.ReleaseItem(item, v2, map, attPos);
+        var itemBase = IteamObject.GetComponent<IIteamBase>();
+        bool success = itemBase.ReleaseItem(item, v2, map, attPos);
 
         Debug.Log(item.id + " : AI release::" + success);
 
@@ -445,7 +445,7 @@ public class Battle : MonoBehaviour
         {
             var plist = new List<GameVector2>();
             plist.Add(v2);
-            Icompont.CheckAttackPos(ref plist);
+            itemBase.CheckAttackPos(ref plist);
             AttackEnemy(plist, item.id);
         }
 
@@ -555,7 +555,7 @@ public class Battle : MonoBehaviour
         // or fall back to the bundled map.
         PlayerGameData = null;
         EnemyGameData = null;
-        SomeLoadStatus[0] = SomeLoadStatus[1] = -1;
+        LoadStatus[0] = LoadStatus[1] = -1;
     }
 
     #endregion
@@ -635,16 +635,16 @@ public class Battle : MonoBehaviour
     /// </summary>
     public void AttackEnemy(List<GameVector2> pos, int itemId = 0)
     {
-        var data2 = new C2C_RoundMotion();
-        data2.Item = itemId;
+        var motion = new C2C_RoundMotion();
+        motion.Item = itemId;
         foreach (var item in pos)
         {
             vector2 v2 = new vector2();
             v2._X = item.X;
             v2._Y = item.Y;
-            data2.AttackPos.Add(v2);
+            motion.AttackPos.Add(v2);
         }
-        byte[] data = PBuffer.Serialize((int)P2PBattleDefine.C2C.Protocol.Protocol_RoundMotion, data2);
+        byte[] data = PBuffer.Serialize((int)P2PBattleDefine.C2C.Protocol.Protocol_RoundMotion, motion);
         if (!GameMatchMaking.Instance.Func_SendP2PPacket(data))
         {
             P2P_LostConnect();

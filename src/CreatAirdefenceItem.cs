@@ -141,8 +141,8 @@ public class CreatAirdefenceItem : MonoBehaviour, ICreatItem, IBeginDragHandler,
 		pos = new GameVector2 (pos.X , -1);
 
 		if (isCreat) {
-			GameObject temp = Resources.Load ("Ammo/" + ItemID) as GameObject;
-			GameObject obj = Instantiate (temp) as GameObject;
+			GameObject prefab = Resources.Load ("Ammo/" + ItemID) as GameObject;
+			GameObject obj = Instantiate (prefab);
 			CardItem card = obj.AddComponent<CardItem> ();
 			card.Init (this, ItemID, pos);
 			CreatedItem.Add (card);
@@ -189,7 +189,7 @@ public class CreatAirdefenceItem : MonoBehaviour, ICreatItem, IBeginDragHandler,
 		return false;
 	}
 
-	public List<CardItem> GetALlItems()
+	public List<CardItem> GetAllItems()
 	{
 		return CreatedItem;
 	}

@@ -185,13 +185,13 @@ public class HullObject : MonoBehaviour {
 		}
 	}
 
-	IEnumerator FlashFrame(float frome,float to, float useTime)
+	IEnumerator FlashFrame(float from,float to, float useTime)
 	{
 		// T rises by 1/useTime per second. For example, 5 s gives 0.2 per second.
 		float scale = 1f / useTime;
 		float T = 0;
 		while (T <= 1) {
-			Distence = Mathf.Lerp (frome, to, T);
+			Distence = Mathf.Lerp (from, to, T);
 			T += Time.deltaTime * scale;
 			yield return null;
 		}

@@ -165,7 +165,7 @@ public class MapCreater : MapGrid
         Battle.PlayerGameData = ToData(m_Cards.ConvertAll(c => c.mShip));
         if (AirdefenceCreaters != null)
         {
-            foreach (CardItem item in AirdefenceCreaters.GetALlItems())
+            foreach (CardItem item in AirdefenceCreaters.GetAllItems())
             {
                 Battle.PlayerGameData.Items.Add(new InGameItem { ItemID = item.ID, ItemPos = new vector2 { _X = item.blockPos.X, _Y = item.blockPos.Y } });
             }

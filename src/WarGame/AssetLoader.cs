@@ -172,9 +172,9 @@ namespace WarGame
                    while (!stream.EndOfStream)
 
                    {
-                      string slinelans = stream.ReadLine();
-                      string[] strlines = slinelans.Split(',');
-                      fOnloaded(strlines);
+                      string line = stream.ReadLine();
+                      string[] fields = line.Split(',');
+                      fOnloaded(fields);
                     }
 
              }
