@@ -428,7 +428,7 @@ public class Battle : MonoBehaviour
         }
 
         Vector3 GamePos = map.Grid2World(v2);
-        var IteamObject = Instantiate(GameData.DataManger.GetItemObj(item.id), GamePos, map.m_Desc.m_Origin.rotation) as GameObject;
+        var IteamObject = Instantiate(GameData.DataManger.GetItemObj(item.id), GamePos, map.m_Desc.m_Origin.rotation);
         IteamObject.transform.forward = map.m_Desc.m_Origin.forward * -1;
 
         var itemBase = IteamObject.GetComponent<IIteamBase>();
@@ -537,7 +537,7 @@ public class Battle : MonoBehaviour
         //挪动加速度小于等于重力加速度(9.8)
         float AACC = 4.9f * SPEED;
 
-        var shotA = ((GameObject)Instantiate(ammo, shotpos, Quaternion.identity));
+        var shotA = (GameObject)Instantiate(ammo, shotpos, Quaternion.identity);
         shotA.layer = LayerMask.NameToLayer("Bullet");
         Rigidbody r = shotA.GetComponent<Rigidbody>();
         Vector3 _sVelocity = (Attpos - shotpos).normalized * Dis_speed + new Vector3(0, AACC, 0);

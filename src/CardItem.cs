@@ -15,7 +15,7 @@ public class CardItem : MonoBehaviour,  IBeginDragHandler, IDragHandler,  IEndDr
 		ID = id;
 		mManger = mang;
 		blockPos = pos;
-		BoxCollider box = base.gameObject.AddComponent<BoxCollider> ();
+		BoxCollider box = gameObject.AddComponent<BoxCollider> ();
 		box.size = new Vector3 (10f, 10f, 10f);
 	}
 

@@ -101,7 +101,6 @@ public class CombatStatis
             pm = 20f;
         }
         // This side's share of the combined remaining total: 6 against 4 gives 0.6.
-        float pp = pm / (pr + pm);
-        return pp;
+        return pm / (pr + pm);
     }
 }

@@ -111,17 +111,13 @@ namespace WarGame
 
         public AssetBundles.AssetBundleLoadOperation LoadAssetAsync(string bundleName, string assetName, Action<UnityEngine.Object> fOnLoaded)
         {
-            AssetBundles.AssetBundleLoadOperation operation
-                = AssetBundles.AssetBundleManager.LoadAssetAsync(bundleName, assetName, typeof(UnityEngine.Object),fOnLoaded);
-            return operation;
+            return AssetBundles.AssetBundleManager.LoadAssetAsync(bundleName, assetName, typeof(UnityEngine.Object),fOnLoaded);
         }
 
         public AssetBundles.AssetBundleLoadOperation LoadLevelAsync
             (string bundleName, string levelName, bool isAdditive)
         {
-            AssetBundles.AssetBundleLoadOperation operation =
-                AssetBundles.AssetBundleManager.LoadLevelAsync(bundleName, levelName, isAdditive);
-            return operation;
+            return AssetBundles.AssetBundleManager.LoadLevelAsync(bundleName, levelName, isAdditive);
         }
         
         IEnumerator _LoadJSON<T>
@@ -180,8 +176,7 @@ namespace WarGame
              }
              else
              {
-               string[] defaultstr = new string[0];
-               fOnloaded(defaultstr);
+               fOnloaded(new string[0]);
              }
 
          }
